@@ -17,11 +17,6 @@ namespace MelveTor
         private Label m_status = new Label { Dock = DockStyle.Bottom, Height = 20 };
 
         /// <summary>
-        /// Screen point of the last press.
-        /// </summary>
-        private Point m_downPt;
-
-        /// <summary>
         /// Opens the plan file at path, if any.
         /// </summary>
         public MainForm(string path)
@@ -42,7 +37,11 @@ namespace MelveTor
             {
                 add(mode, command, () => m_operator.ActCommand(command));
             }
-            add(mode, "Move house", () => m_scene.YYF_MoveHouse = true);
+            add(mode, "Move house", () =>
+            {
+                m_operator.ActCommand("move");
+                m_scene.YYF_MoveHouse = true;
+            });
             ToolStripMenuItem edit = new ToolStripMenuItem("Edit");
             add(edit, "Mirror", m_operator.JinXiang);
             add(edit, "Copy", m_operator.CopyObj);
@@ -71,7 +70,6 @@ namespace MelveTor
             m_view.Resize += (s, e) => m_scene.draw();
             m_view.MouseDown += (s, e) =>
             {
-                m_downPt = e.Location;
                 m_scene.N_Down_OriginalPT = e.Location;
                 m_operator.mousedown(button(e), e.X, e.Y);
                 updateView();
@@ -86,10 +84,6 @@ namespace MelveTor
             };
             m_view.MouseUp += (s, e) =>
             {
-                if (m_scene.YYF_MoveHouse && e.Button == MouseButtons.Left)
-                {
-                    m_operator.YYF_MoveHouse(new PointH(m_downPt.X, m_downPt.Y), new PointH(e.X, e.Y));
-                }
                 m_operator.mouseup(button(e), e.X, e.Y);
                 updateView();
             };

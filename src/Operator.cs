@@ -198,6 +198,7 @@ namespace MelveTor
                     { 
                         if(m_scene.YYF_MoveHouse) 
                         {
+                            YYF_MoveHouse(m_downPoint, curpoint);
                             m_downPoint = curpoint;
                             redraw();
                         }

@@ -134,9 +134,9 @@ namespace MelveTor.Tests
         [Fact]
         public void MoveHouseMovesEveryObjectOnce()
         {
+            m_op.ActCommand("move");
             m_scene.YYF_MoveHouse = true;
-            m_op.YYF_MoveHouse(new PointH(0, 0), new PointH(10, 5));
-            m_op.mouseup(MOUSE_TYPE.LEFT, 10, 5);
+            drag(400, 400, 410, 405);
             Assert.False(m_scene.YYF_MoveHouse);
             Assert.Equal(new PointF(600, 550), m_room.Rect.Location);
             Assert.Equal(new PointF(1100, 1050), m_sofa.Rect.Location);
