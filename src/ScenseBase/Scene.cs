@@ -199,7 +199,6 @@ namespace ScenseBase
         public void YYF_MoveAllObj(PointH startPT, PointH endPT)
         {
             m_objs.ForEach(o => offset(o, ScreenXtoMM(endPT.X - startPT.X), ScreenYtoMM(endPT.Y - startPT.Y)));
-            draw();
         }
 
         public void rotate(float angle)
