@@ -50,7 +50,7 @@ namespace MelveTor
             add(edit, "Lock", () => m_operator.AddLock(true));
             add(edit, "Unlock", () => m_operator.AddLock(false));
             add(edit, "Delete object", m_operator.New_DeleteObj);
-            add(edit, "Delete selection", m_operator.delSeleted);
+            add(edit, "Delete selection", m_operator.delSelected);
             add(edit, "Rotate 90", () => m_operator.rotate(90));
             add(edit, "Scale x2", () => m_operator.scale(2));
             add(edit, "Scale x0.5", () => m_operator.scale(0.5f));

@@ -42,7 +42,7 @@ namespace MelveTor
             {
                 return;
             }
-            switch (((Operator)m_scene.getOperateror("Operator")).getoptype())
+            switch (((Operator)m_scene.getOperator("Operator")).getoptype())
             {
                 case Operator_Type.OPT_MOVE:
                     m_scene.Move(new PointH(x, y));

@@ -34,8 +34,8 @@ namespace MelveTor
         /// </summary>
         public bool m_isGroup
         {
-            set { m_scene.isSelsecGroup = value; }
-            get { return m_scene.isSelsecGroup; }
+            set { m_scene.isSelectGroup = value; }
+            get { return m_scene.isSelectGroup; }
         }
 
 
@@ -82,7 +82,7 @@ namespace MelveTor
         /// <summary>
         /// 结束操作
         /// </summary>
-        public override void OnFinshOp()
+        public override void OnFinishOp()
         {
         }
 
@@ -211,8 +211,8 @@ namespace MelveTor
                                                                     - m_scene.N_Down_OriginalPT.X);
                             float f_Move_Y = m_scene.ScreenYtoMM(m_scene.N_Move_OriginalPT.Y 
                                                                     - m_scene.N_Down_OriginalPT.Y);
-                            m_scene.New_MoveSencePos.X += f_Move_X;
-                            m_scene.New_MoveSencePos.Y += f_Move_Y;
+                            m_scene.New_MoveScenePos.X += f_Move_X;
+                            m_scene.New_MoveScenePos.Y += f_Move_Y;
                             // Moves the reference point to the current position, so each move adds
                             // only its own delta and the offset does not build up twice.
                             m_scene.N_Down_OriginalPT = m_scene.N_Move_OriginalPT;
@@ -299,7 +299,7 @@ namespace MelveTor
         }
 
         /// <summary>
-        /// 鼠标谈起
+        /// 鼠标抬起
         /// </summary>
         /// <param name="mousetype">鼠标类型</param>
         /// <param name="x">x坐标</param>
@@ -386,10 +386,10 @@ namespace MelveTor
                     if (m_hit.m_hitobject != null)
                     {
                         m_scene.YYF_MoveHouse = false;
-                        m_scene.isMoveSence = false;
+                        m_scene.isMoveScene = false;
                         // The operator is chosen by the hit object's class name. OnBeginOp is
                         // called before the press is forwarded to it.
-                        m_curOp = m_scene.getOperateror(m_scene.getOpClassName(m_hit.m_hitobject.ClassName));
+                        m_curOp = m_scene.getOperator(m_scene.getOpClassName(m_hit.m_hitobject.ClassName));
                         m_curOp.OnBeginOp();
                     }
                     else
@@ -523,7 +523,7 @@ namespace MelveTor
         {
         }
 
-        public void delSeleted()
+        public void delSelected()
         {
             if (m_scene == null) return;
             m_scene.delSelectObject(false); 

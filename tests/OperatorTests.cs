@@ -123,7 +123,7 @@ namespace MelveTor.Tests
         {
             m_op.ActCommand("move");
             drag(300, 300, 320, 290);
-            Assert.Equal(new PointF(200, -100), m_scene.New_MoveSencePos);
+            Assert.Equal(new PointF(200, -100), m_scene.New_MoveScenePos);
             click(155, 95);
             Assert.True(m_sofa.Selected);
             m_op.ActCommand("select");
@@ -185,7 +185,7 @@ namespace MelveTor.Tests
             m_op.New_KeyDown("Delete");
             Assert.DoesNotContain(m_sofa, m_scene.m_objs);
             click(125, 115);
-            m_op.delSeleted();
+            m_op.delSelected();
             Assert.Equal(new[] { m_room, m_bed }, m_scene.m_objs);
         }
 

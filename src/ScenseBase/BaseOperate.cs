@@ -17,7 +17,7 @@ namespace ScenseBase
             m_scene = sc;
             if (sc != null)
             {
-                sc.addOperateror(name, this);
+                sc.addOperator(name, this);
             }
         }
 
@@ -27,7 +27,7 @@ namespace ScenseBase
 
         }
 
-        public virtual void OnFinshOp()
+        public virtual void OnFinishOp()
         {
         }
 
