@@ -49,13 +49,13 @@ namespace MelveTor
             add(edit, "Send to back", () => m_operator.SetCengJi(-1));
             add(edit, "Lock", () => m_operator.AddLock(true));
             add(edit, "Unlock", () => m_operator.AddLock(false));
-            add(edit, "Delete object", m_operator.New_DeleteObj);
+            add(edit, "Delete object", m_operator.DeleteObj);
             add(edit, "Delete selection", m_operator.delSelected);
             add(edit, "Rotate 90", () => m_operator.rotate(90));
             add(edit, "Scale x2", () => m_operator.scale(2));
             add(edit, "Scale x0.5", () => m_operator.scale(0.5f));
-            add(edit, "Apply properties", () => m_operator.New_UpObjValue(false));
-            add(edit, "Apply and close", () => m_operator.New_UpObjValue(true));
+            add(edit, "Apply properties", () => m_operator.UpObjValue(false));
+            add(edit, "Apply and close", () => m_operator.UpObjValue(true));
             menu.Items.Add(mode);
             menu.Items.Add(edit);
 
@@ -70,7 +70,7 @@ namespace MelveTor
             m_view.Resize += (s, e) => m_scene.draw();
             m_view.MouseDown += (s, e) =>
             {
-                m_scene.N_Down_OriginalPT = e.Location;
+                m_scene.Down_OriginalPT = e.Location;
                 m_operator.mousedown(button(e), e.X, e.Y);
                 updateView();
             };
@@ -78,7 +78,7 @@ namespace MelveTor
             {
                 if (e.Button != MouseButtons.None)
                 {
-                    m_scene.N_Move_OriginalPT = e.Location;
+                    m_scene.Move_OriginalPT = e.Location;
                     m_operator.mousemove(button(e), e.X, e.Y);
                 }
             };
@@ -92,7 +92,7 @@ namespace MelveTor
                 // Keys typed into the property window are its own.
                 if (!m_property.ContainsFocus)
                 {
-                    m_operator.New_KeyDown(e.KeyCode.ToString());
+                    m_operator.KeyDown(e.KeyCode.ToString());
                     updateView();
                 }
             };
@@ -118,9 +118,9 @@ namespace MelveTor
         /// </summary>
         private void updateView()
         {
-            m_status.Text = m_operator.getoptype() + "   " + m_scene.New_ClickMessage.optype;
-            m_property.SelectedObject = m_scene.New_ClickMessage.obj;
-            m_property.Visible = m_scene.New_ClickMessage.optype != "";
+            m_status.Text = m_operator.getoptype() + "   " + m_scene.ClickMessage.optype;
+            m_property.SelectedObject = m_scene.ClickMessage.obj;
+            m_property.Visible = m_scene.ClickMessage.optype != "";
             m_property.Refresh();
             m_scene.draw();
         }

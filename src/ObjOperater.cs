@@ -27,8 +27,8 @@ namespace MelveTor
             SceneObj obj = m_scene.selected().FirstOrDefault();
             if (mousetype == MOUSE_TYPE.LEFT && obj != null)
             {
-                m_scene.New_ClickMessage.optype = obj.ClassName;
-                m_scene.New_ClickMessage.obj = obj;
+                m_scene.ClickMessage.optype = obj.ClassName;
+                m_scene.ClickMessage.obj = obj;
             }
             m_lastX = x;
         }
@@ -105,29 +105,29 @@ namespace MelveTor
         /// <summary>
         /// 删除对象
         /// </summary>
-        public override void New_DeleteObj()
+        public override void DeleteObj()
         {
             m_scene.delSelectObject(false);
-            m_scene.New_ClickMessage.optype = "";
+            m_scene.ClickMessage.optype = "";
         }
 
         /// <summary>
         /// 更新属性: the property window edits the object itself, so this only redraws.
         /// </summary>
-        public override void New_UpObjValue(bool isClose)
+        public override void UpObjValue(bool isClose)
         {
             if (isClose)
             {
-                m_scene.New_ClickMessage.optype = "";
+                m_scene.ClickMessage.optype = "";
             }
             m_scene.draw();
         }
 
-        public override void New_KeyDown(string keydown)
+        public override void KeyDown(string keydown)
         {
             if (keydown == "Delete")
             {
-                New_DeleteObj();
+                DeleteObj();
             }
         }
     }

@@ -44,7 +44,7 @@ namespace MelveTor
         /// Set on a left press over empty space and cleared on left release. It controls view
         /// panning.
         /// </summary>
-        public bool N_MoveScreen = false;
+        public bool MoveScreen = false;
 
 
         public Operator() :
@@ -202,20 +202,20 @@ namespace MelveTor
                             m_downPoint = curpoint;
                             redraw();
                         }
-                        if (N_MoveScreen)
+                        if (MoveScreen)
                         {
                             // Turns the screen-space offset since the last move into millimetres
                             // and adds it to the scene offset. For example, a 20 px move with 0.5
                             // mm per pixel adds 10 mm.
-                            float f_Move_X = m_scene.ScreenXtoMM(m_scene.N_Move_OriginalPT.X 
-                                                                    - m_scene.N_Down_OriginalPT.X);
-                            float f_Move_Y = m_scene.ScreenYtoMM(m_scene.N_Move_OriginalPT.Y 
-                                                                    - m_scene.N_Down_OriginalPT.Y);
-                            m_scene.New_MoveScenePos.X += f_Move_X;
-                            m_scene.New_MoveScenePos.Y += f_Move_Y;
+                            float f_Move_X = m_scene.ScreenXtoMM(m_scene.Move_OriginalPT.X 
+                                                                    - m_scene.Down_OriginalPT.X);
+                            float f_Move_Y = m_scene.ScreenYtoMM(m_scene.Move_OriginalPT.Y 
+                                                                    - m_scene.Down_OriginalPT.Y);
+                            m_scene.MoveScenePos.X += f_Move_X;
+                            m_scene.MoveScenePos.Y += f_Move_Y;
                             // Moves the reference point to the current position, so each move adds
                             // only its own delta and the offset does not build up twice.
-                            m_scene.N_Down_OriginalPT = m_scene.N_Move_OriginalPT;
+                            m_scene.Down_OriginalPT = m_scene.Move_OriginalPT;
                             redraw();
                         }
                         return;
@@ -279,13 +279,13 @@ namespace MelveTor
             {
                 // Drops the active sub-operator before rethrowing, so a failed drag is not carried
                 // into the next press.
-                New_Clear_m_curOp();
+                ClearCurOp();
                 throw;
             }
         }
 
 
-        public void New_Clear_m_curOp()
+        public void ClearCurOp()
         {
             m_curOp = null;
         }
@@ -311,7 +311,7 @@ namespace MelveTor
                 // Releasing the left button always ends scene moving and view panning, even if no
                 // drag took place.
                 m_scene.YYF_MoveHouse = false;
-                N_MoveScreen = false;
+                MoveScreen = false;
                 PointH curpoint = new PointH(x, y);
                 // The box is only applied for a drag that began on empty space while in group
                 // mode. Afterwards it is reset to empty, so a later click does not reuse it.
@@ -344,7 +344,7 @@ namespace MelveTor
             if (mousetype == MOUSE_TYPE.LEFT)
             {
                 // The click message type is cleared on every left press, before any hit testing.
-                m_scene.New_ClickMessage.optype = "";
+                m_scene.ClickMessage.optype = "";
                 PointH curpoint = new PointH(x, y);
                 m_downPoint = curpoint;
                 // Outside group mode, rooms are tested first with a tolerance of 10. A room hit
@@ -402,8 +402,8 @@ namespace MelveTor
                 {
                     // A press on empty space starts view panning, which the next left-button moves
                     // carry out in OPT_MOVE.
-                    N_MoveScreen = true;
-                    m_scene.New_ClickMessage.optype = "";
+                    MoveScreen = true;
+                    m_scene.ClickMessage.optype = "";
                     m_scene.draw();
                 }
                 // When nothing was hit, m_curOp is left as it was, so the previous operator still
@@ -487,11 +487,11 @@ namespace MelveTor
         /// <summary>
         /// 删除对象
         /// </summary>
-        public override void New_DeleteObj()
+        public override void DeleteObj()
         {
             if (m_curOp != null)
             {
-                m_curOp.New_DeleteObj();
+                m_curOp.DeleteObj();
             }
         }
 
@@ -499,11 +499,11 @@ namespace MelveTor
         /// 更新属性
         /// </summary>
         /// <param name="isClose">是否关闭属性窗口</param>
-        public override void New_UpObjValue(bool isClose)
+        public override void UpObjValue(bool isClose)
         {
             if (m_curOp != null)
             {
-                m_curOp.New_UpObjValue(isClose);
+                m_curOp.UpObjValue(isClose);
             }
         }
         /// <summary>
@@ -547,11 +547,11 @@ namespace MelveTor
             m_scene.scale(scale);
         }
 
-        public override void New_KeyDown(string keydown)
+        public override void KeyDown(string keydown)
         {
             if (m_curOp != null)
             {
-                m_curOp.New_KeyDown(keydown);
+                m_curOp.KeyDown(keydown);
             }
         }
 

@@ -31,7 +31,7 @@ namespace MelveTor.Tests
 
         private void press(int x, int y)
         {
-            m_scene.N_Down_OriginalPT = new PointF(x, y);
+            m_scene.Down_OriginalPT = new PointF(x, y);
             m_op.mousedown(MOUSE_TYPE.LEFT, x, y);
         }
 
@@ -43,7 +43,7 @@ namespace MelveTor.Tests
 
         private void move(int x, int y)
         {
-            m_scene.N_Move_OriginalPT = new PointF(x, y);
+            m_scene.Move_OriginalPT = new PointF(x, y);
             m_op.mousemove(MOUSE_TYPE.LEFT, x, y);
         }
 
@@ -73,11 +73,11 @@ namespace MelveTor.Tests
         {
             click(120, 110);
             Assert.Equal(new[] { m_sofa }, m_scene.selected());
-            Assert.Equal("Sofa", m_scene.New_ClickMessage.optype);
-            Assert.Same(m_sofa, m_scene.New_ClickMessage.obj);
+            Assert.Equal("Sofa", m_scene.ClickMessage.optype);
+            Assert.Same(m_sofa, m_scene.ClickMessage.obj);
             click(300, 300);
             Assert.Empty(m_scene.selected());
-            Assert.Equal("", m_scene.New_ClickMessage.optype);
+            Assert.Equal("", m_scene.ClickMessage.optype);
         }
 
         [Fact]
@@ -85,7 +85,7 @@ namespace MelveTor.Tests
         {
             click(50, 200);
             Assert.Equal(new[] { m_room }, m_scene.selected());
-            Assert.Equal("Room", m_scene.New_ClickMessage.optype);
+            Assert.Equal("Room", m_scene.ClickMessage.optype);
             click(120, 110);
             Assert.Equal(new[] { m_sofa }, m_scene.selected());
         }
@@ -123,7 +123,7 @@ namespace MelveTor.Tests
         {
             m_op.ActCommand("move");
             drag(300, 300, 320, 290);
-            Assert.Equal(new PointF(200, -100), m_scene.New_MoveScenePos);
+            Assert.Equal(new PointF(200, -100), m_scene.MoveScenePos);
             click(155, 95);
             Assert.True(m_sofa.Selected);
             m_op.ActCommand("select");
@@ -163,10 +163,10 @@ namespace MelveTor.Tests
         public void EditCommandsReachTheClickedObject()
         {
             click(120, 110);
-            m_op.New_UpObjValue(false);
-            Assert.Equal("Sofa", m_scene.New_ClickMessage.optype);
-            m_op.New_UpObjValue(true);
-            Assert.Equal("", m_scene.New_ClickMessage.optype);
+            m_op.UpObjValue(false);
+            Assert.Equal("Sofa", m_scene.ClickMessage.optype);
+            m_op.UpObjValue(true);
+            Assert.Equal("", m_scene.ClickMessage.optype);
             m_op.JinXiang();
             m_op.SetCengJi(1);
             m_op.CopyObj();
@@ -177,12 +177,12 @@ namespace MelveTor.Tests
             click(125, 115);
             Assert.Equal(new[] { m_sofa }, m_scene.selected());
             m_op.AddLock(true);
-            m_op.New_DeleteObj();
+            m_op.DeleteObj();
             Assert.Contains(m_sofa, m_scene.m_objs);
             m_op.AddLock(false);
-            m_op.New_KeyDown("Escape");
+            m_op.KeyDown("Escape");
             Assert.Contains(m_sofa, m_scene.m_objs);
-            m_op.New_KeyDown("Delete");
+            m_op.KeyDown("Delete");
             Assert.DoesNotContain(m_sofa, m_scene.m_objs);
             click(125, 115);
             m_op.delSelected();

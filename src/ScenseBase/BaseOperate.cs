@@ -63,11 +63,11 @@ namespace ScenseBase
         {
         }
 
-        public virtual void New_DeleteObj()
+        public virtual void DeleteObj()
         {
         }
 
-        public virtual void New_UpObjValue(bool isClose)
+        public virtual void UpObjValue(bool isClose)
         {
         }
 
@@ -79,7 +79,7 @@ namespace ScenseBase
         {
         }
 
-        public virtual void New_KeyDown(string keydown)
+        public virtual void KeyDown(string keydown)
         {
         }
     }

@@ -11,7 +11,7 @@ namespace ScenseBase
 
     /// <summary>
     /// A plan in millimetres shown in a PictureBox. A screen point p stands for
-    /// (ScreenXtoMM(p.X) - New_MoveScenePos.X, ScreenYtoMM(p.Y) - New_MoveScenePos.Y).
+    /// (ScreenXtoMM(p.X) - MoveScenePos.X, ScreenYtoMM(p.Y) - MoveScenePos.Y).
     /// </summary>
     public class Scene
     {
@@ -22,13 +22,13 @@ namespace ScenseBase
         /// <summary>
         /// Screen points of the last press and move, set by the window.
         /// </summary>
-        public PointF N_Down_OriginalPT;
-        public PointF N_Move_OriginalPT;
+        public PointF Down_OriginalPT;
+        public PointF Move_OriginalPT;
         /// <summary>
         /// View offset in millimetres.
         /// </summary>
-        public PointF New_MoveScenePos;
-        public ClickMessage New_ClickMessage = new ClickMessage();
+        public PointF MoveScenePos;
+        public ClickMessage ClickMessage = new ClickMessage();
         public List<SceneObj> m_objs = new List<SceneObj>();
         public float m_mmPerPixel = 10;
         public PictureBox m_view;
@@ -92,8 +92,8 @@ namespace ScenseBase
             RectangleF r = obj.Rect;
             float cx = r.X + r.Width / 2;
             float cy = r.Y + r.Height / 2;
-            float dx = ScreenXtoMM(pt.X) - New_MoveScenePos.X - cx;
-            float dy = ScreenYtoMM(pt.Y) - New_MoveScenePos.Y - cy;
+            float dx = ScreenXtoMM(pt.X) - MoveScenePos.X - cx;
+            float dy = ScreenYtoMM(pt.Y) - MoveScenePos.Y - cy;
             double a = -obj.Angle * Math.PI / 180;
             return new PointF((float)(cx + dx * Math.Cos(a) - dy * Math.Sin(a)),
                               (float)(cy + dx * Math.Sin(a) + dy * Math.Cos(a)));
@@ -168,8 +168,8 @@ namespace ScenseBase
         /// </summary>
         public void onhitrect(RectangleF rect)
         {
-            RectangleF mm = new RectangleF(ScreenXtoMM(rect.X) - New_MoveScenePos.X,
-                ScreenYtoMM(rect.Y) - New_MoveScenePos.Y, ScreenXtoMM(rect.Width), ScreenYtoMM(rect.Height));
+            RectangleF mm = new RectangleF(ScreenXtoMM(rect.X) - MoveScenePos.X,
+                ScreenYtoMM(rect.Y) - MoveScenePos.Y, ScreenXtoMM(rect.Width), ScreenYtoMM(rect.Height));
             m_objs.ForEach(o => o.Selected = mm.Contains(o.Rect));
             OpState = m_objs.Any(o => o.Selected) ? OP_STATE.SELECT_STATE : OP_STATE.NONE_STATE;
             draw();
@@ -246,8 +246,8 @@ namespace ScenseBase
                 {
                     RectangleF r = o.Rect;
                     g.ResetTransform();
-                    g.TranslateTransform((r.X + r.Width / 2 + New_MoveScenePos.X) / m_mmPerPixel,
-                                         (r.Y + r.Height / 2 + New_MoveScenePos.Y) / m_mmPerPixel);
+                    g.TranslateTransform((r.X + r.Width / 2 + MoveScenePos.X) / m_mmPerPixel,
+                                         (r.Y + r.Height / 2 + MoveScenePos.Y) / m_mmPerPixel);
                     g.RotateTransform(o.Angle);
                     g.ScaleTransform(o.Mirror ? -1 : 1, 1);
                     float w = r.Width / m_mmPerPixel;
