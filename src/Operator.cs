@@ -32,7 +32,7 @@ namespace MelveTor
         /// Group mode is stored on the scene, so m_scene must be set before this is read or
         /// written.
         /// </summary>
-        public bool m_isGroup
+        public bool isGroup
         {
             set { m_scene.isSelectGroup = value; }
             get { return m_scene.isSelectGroup; }
@@ -189,7 +189,7 @@ namespace MelveTor
                     // group mode so that mouseup applies the box.
                     if (m_hit == null)
                     {
-                        m_isGroup = true;
+                        isGroup = true;
                         calselectRect(curpoint);
                     }
                     break;
@@ -243,7 +243,7 @@ namespace MelveTor
                 case Operator_Type.OPT_ROTATE:
                     if (m_hit == null)
                     {
-                        m_isGroup = true;
+                        isGroup = true;
                         calselectRect(curpoint);
                     }
                     else
@@ -257,7 +257,7 @@ namespace MelveTor
                 case Operator_Type.OPT_SCALE:
                     if (m_hit == null)
                     {
-                        m_isGroup = true;
+                        isGroup = true;
                         calselectRect(curpoint);
                     }
                     else
@@ -315,7 +315,7 @@ namespace MelveTor
                 PointH curpoint = new PointH(x, y);
                 // The box is only applied for a drag that began on empty space while in group
                 // mode. Afterwards it is reset to empty, so a later click does not reuse it.
-                if (m_hit == null && m_isGroup)
+                if (m_hit == null && isGroup)
                 {
                     calselectRect(curpoint);
                     if(m_scene!=null)
@@ -349,7 +349,7 @@ namespace MelveTor
                 m_downPoint = curpoint;
                 // Outside group mode, rooms are tested first with a tolerance of 10. A room hit
                 // hands the whole press to the room operator and skips the object hit test.
-                if (!m_isGroup)
+                if (!isGroup)
                 {
                     {
                         bool isselectroom = m_scene.isInselectRoom(curpoint, 10, true);
@@ -376,7 +376,7 @@ namespace MelveTor
                     // mode.
                     if (m_hit == null)
                     {
-                        m_isGroup = false;
+                        isGroup = false;
                         m_scene.cancelSelect();
                     }
                 }

@@ -95,9 +95,9 @@ namespace MelveTor.Tests
         {
             drag(160, 160, 90, 90);
             Assert.Equal(new[] { m_sofa }, m_scene.selected());
-            Assert.True(m_op.m_isGroup);
+            Assert.True(m_op.isGroup);
             click(220, 210);
-            Assert.False(m_op.m_isGroup);
+            Assert.False(m_op.isGroup);
             Assert.Empty(m_scene.selected());
         }
 
