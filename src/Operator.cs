@@ -351,19 +351,16 @@ namespace MelveTor
                 // hands the whole press to the room operator and skips the object hit test.
                 if (!isGroup)
                 {
+                    if (m_scene.isInselectRoom(curpoint, 10, true))
                     {
-                        bool isselectroom = m_scene.isInselectRoom(curpoint, 10, true);
-                        if (isselectroom)
-                        {
-                            m_scene.setcuroperate("RoomOperater");
-                            m_curOp = m_scene.getcuroperate();
-                            m_downPoint = curpoint;
-                            m_curOp.mousedown(mousetype, x, y);
-                            return;
-                        }
-                        m_scene.clearSelectRooms();
-
+                        m_scene.setcuroperate("RoomOperater");
+                        m_curOp = m_scene.getcuroperate();
+                        m_downPoint = curpoint;
+                        m_curOp.mousedown(mousetype, x, y);
+                        return;
                     }
+                    m_scene.clearSelectRooms();
+
                     // Single-object hit test with a tolerance of 50. In group mode the tolerance
                     // is 120, so grabbing an existing selection is easier.
                     m_hit = m_scene.isHit(curpoint, 50.0f, true);
